@@ -1,0 +1,197 @@
+using System;
+using System.Threading.Tasks;
+using Discord.WebSocket;
+using Discord;
+
+using DiscordBot.Classes;
+
+namespace DiscordBot
+{
+    public class Program
+    {
+        /// <summary>
+        /// Blocks the process thread on the async entry point, because this framework target has no
+        /// async Main.
+        /// </summary>
+        public static void Main(string[] args) => new Program().MainAsync().GetAwaiter().GetResult();
+        public static string RunningPath = AppDomain.CurrentDomain.BaseDirectory;
+
+        public async Task MainAsync()
+        {
+            DiscordSocketClient client = new DiscordSocketClient();
+            client.Log += Log;
+
+            // The saved lists are read before login and before the message handler is attached, so
+            // no command can run against lists that are not yet loaded.
+            Classes.MemberListClass.FileToMembers();
+            Classes.EventListClass.FileToEvents();
+            // Event members are loaded after events, and accepted members after event members. The
+            // order follows the listed load calls.
+            Classes.EventMembers.FileToEventMembers();
+            Classes.EventMembers.FileToAcceptedMembers();
+            Classes.ConvoyListClass.FileToConvoy();
+
+            client.MessageReceived += MessageReceived;
+
+            string token = "YOUR_BOT_TOKEN";
+
+            await client.LoginAsync(TokenType.Bot, token);
+            await client.StartAsync();
+
+            // Block this task until the program is closed.
+            await Task.Delay(-1);
+        }
+
+        private async Task MessageReceived(SocketMessage message)
+        {
+            string[] Msg = BreakMessage(message);
+
+            // Matching is exact and case-sensitive. "!Help" or a command with a trailing character
+            // matches nothing and gets no reply.
+            switch(Msg[0])
+            {
+                case "!help":
+                    {
+                        await Commands.Help(message, Msg[1]);
+                        break;
+                    }
+                case "!showskills":
+                    {
+                        await Commands.Skills(message);
+                        break;
+                    }
+                case "!info":
+                    {
+                        await Commands.CheckMembers(message, Msg[1]);
+                        break;
+                    }
+                case "!roles":
+                    {
+                        await Member.Roles(message, Msg[1]);
+                        break;
+                    }
+                case "!createuser":
+                    {
+                        await Commands.CreateUser(message, Msg[1]);
+                        break;
+                    }
+                case "!deleteuser":
+                    {
+                        await Commands.DeleteUser(message, Msg[1]);
+                        break;
+                    }
+                case "!list":
+                    {
+                        await Commands.ShowSkills(message, Msg[1]);
+                        break;
+                    }
+                case "!edituser":
+                    {
+                        await Commands.UpdateDetails(message, Msg[1]);
+                        break;
+                    }
+                case "!newevent":
+                    {
+                        await Classes.Event.CreateEvent(message, Msg[1]);
+                        break;
+                    }
+                case "!events":
+                    {
+                        await Classes.Event.ShowEvents(message, Msg[1]);
+                        break;
+                    }
+                case "!deleteevent":
+                    {
+                        await Classes.Event.DeleteEvent(message, Msg[1]);
+                        break;
+                    }
+                case "!joinevent":
+                    {
+                        await Classes.EventMembers.JoinEvent(message, Msg[1]);
+                        break;
+                    }
+                case "!eventinfo":
+                    {
+                        await Classes.Event.EventInfo(message, Msg[1]);
+                        break;
+                    }
+                case "!eventaccept":
+                    {
+                        await Classes.EventMembers.EventAcceptMember(message, Msg[1]);
+                        break;
+                    }
+                case "!createconvoy":
+                    {
+                        await ConvoyClass.CreateConvoy(message, Msg[1]);
+                        break;
+                    }
+                case "!convoy":
+                    {
+                        await ConvoyClass.ShowConvoy(message, Msg[1]);
+                        break;
+                    }
+                case "!deleteconvoy":
+                    {
+                        await ConvoyClass.DeleteConvoy(message, Msg[1]);
+                        break;
+                    }
+                case "!editconvoy":
+                    {
+                        await ConvoyClass.EditConvoy(message, Msg[1]);
+                        break;
+                    }
+
+            }
+        }
+
+        /// <summary>
+        /// Splits the raw text into the command word and the rest. The command starts at the first
+        /// '!' anywhere in the message, so any text before it is dropped. Element 1 keeps the
+        /// leading space, so for "say !info Bob" the result is "!info" and " Bob".
+        /// </summary>
+        private string[] BreakMessage(SocketMessage message)
+        {
+            string[] TempMsg = new string[2];
+
+            string RawMessage = message.ToString();
+            int NickPos = RawMessage.IndexOf('!');
+            // With no '!', both elements stay null. The switch in MessageReceived then matches no
+            // case, so the message is ignored.
+            if (NickPos == -1)
+                return TempMsg;
+            // Searching from the '!' means a space earlier in the message cannot be mistaken for
+            // the end of the command.
+            int CmdPos = RawMessage.IndexOf(' ', NickPos);
+
+            // No arguments follow the command
+            if (CmdPos == -1)
+            {
+                CmdPos = message.ToString().Length;
+                TempMsg[0] = RawMessage.Substring(NickPos, CmdPos - NickPos);
+                // A command with no arguments passes null as its argument, so each handler
+                // receives null rather than an empty string.
+                TempMsg[1] = null;
+                return TempMsg;
+            }
+
+            int StringSt = CmdPos;
+            int StringLen = message.ToString().Length - CmdPos;
+
+            TempMsg[0] = RawMessage.Substring(NickPos, CmdPos - NickPos);
+            TempMsg[1] = RawMessage.Substring(StringSt, StringLen);
+
+            return TempMsg;
+        }
+
+        /// <summary>
+        /// Forwards the client's connection and status messages to the console. It returns a
+        /// completed task because the write is synchronous.
+        /// </summary>
+        private Task Log(LogMessage msg)
+        {
+            Console.WriteLine(msg.ToString());
+            return Task.CompletedTask;
+        }
+
+    }
+}
