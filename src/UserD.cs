@@ -13,10 +13,10 @@ public class UserD : ModuleBase<SocketCommandContext>
     {
         string output = "Data on " + user.Mention + " ---" + Environment.NewLine;
         output += "Playing Game: ";
-        if (user.Game.ToString() == "")
+        if ((user.Activities.FirstOrDefault()?.ToString() ?? "") == "")
             output += "False" + Environment.NewLine;
         else
-            output += "True: " + user.Game.ToString() + Environment.NewLine;
+            output += "True: " + (user.Activities.FirstOrDefault()?.ToString() ?? "") + Environment.NewLine;
         Discord.WebSocket.SocketRole Kanselier = user.Guild.GetRole(365877094988775445);
         Discord.WebSocket.SocketRole Rechtssecretaris = user.Guild.GetRole(365877005528334337);
         Discord.WebSocket.SocketRole ActorUltimus = user.Guild.GetRole(365877051153973248);
@@ -56,20 +56,20 @@ public class UserD : ModuleBase<SocketCommandContext>
     private string Strafblad(Discord.WebSocket.SocketGuildUser user)
     {
         string output = "N/A; aanmaken..." + Environment.NewLine;
-        if (!Directory.Exists(Environment.CurrentDirectory + "\\users\\"))
+        if (!Directory.Exists(Environment.CurrentDirectory + "/users/"))
         {
-            Directory.CreateDirectory(Environment.CurrentDirectory + "\\users\\");
+            Directory.CreateDirectory(Environment.CurrentDirectory + "/users/");
         }
-        if (File.Exists(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+        if (File.Exists(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
         {
-            if (File.ReadAllText(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u") == "")
+            if (File.ReadAllText(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u") == "")
             {
                 output = "Leeg Strafblad." + Environment.NewLine;
             }
             else
             {
                 output = "Misdaden - Bijhorende Straf - Vergeving" + Environment.NewLine;
-                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
                 {
                     string misdaad = s.Split(';')[0];
                     string straf = s.Split(';')[1];
@@ -81,7 +81,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         }
         else
         {
-            FileStream fs = File.Create(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u");
+            FileStream fs = File.Create(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u");
             fs.Dispose();
             output += "Gemaakt.";
         }
@@ -167,18 +167,18 @@ public class UserD : ModuleBase<SocketCommandContext>
             await ReplyAsync("You aren't allowed to execute this command.");
             return;
         }
-        if (!Directory.Exists(Environment.CurrentDirectory + "\\users\\"))
+        if (!Directory.Exists(Environment.CurrentDirectory + "/users/"))
         {
-            Directory.CreateDirectory(Environment.CurrentDirectory + "\\users\\");
+            Directory.CreateDirectory(Environment.CurrentDirectory + "/users/");
         }
-        string path = Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u";
+        string path = Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u";
         string[] dump = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
         List<string> list = new List<string>(); foreach(string s in dump)
         {
             list.Add(s);
         }
         list.Add(crime + ";nog geen;nvt");
-        File.WriteAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u", list);
+        File.WriteAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u", list);
         await ReplyAsync("Strafblad:" + Environment.NewLine + Strafblad(user));
     }
     [Command("EndJudge"), Summary("Finishes the judging")]
@@ -190,19 +190,19 @@ public class UserD : ModuleBase<SocketCommandContext>
             return;
         }
         bool crimecheck = false;
-        if (!Directory.Exists(Environment.CurrentDirectory + "\\users\\"))
+        if (!Directory.Exists(Environment.CurrentDirectory + "/users/"))
         {
-            Directory.CreateDirectory(Environment.CurrentDirectory + "\\users\\");
+            Directory.CreateDirectory(Environment.CurrentDirectory + "/users/");
         }
-        if (File.Exists(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+        if (File.Exists(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
         {
-            if (File.ReadAllText(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u") == "")
+            if (File.ReadAllText(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u") == "")
             {
                 crimecheck = false;
             }
             else
             {
-                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
                 {
                     string misdaad = s.Split(';')[0];
                     if (misdaad == crime)
@@ -214,7 +214,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         }
         else
         {
-            FileStream fs = File.Create(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u");
+            FileStream fs = File.Create(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u");
             fs.Dispose();
             crimecheck = false;
         }
@@ -225,7 +225,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         if (crimecheck == true)
         {
             string final = "";
-            foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+            foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
             {
                 string misdaad = s.Split(';')[0];
                 string straf = s.Split(';')[1];
@@ -236,7 +236,7 @@ public class UserD : ModuleBase<SocketCommandContext>
                 }
                 final += misdaad + ";" + straf + ";" + vergeven + Environment.NewLine;
             }
-            File.WriteAllText(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u", final);
+            File.WriteAllText(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u", final);
             await ReplyAsync("U heeft " + user.Mention + " gestraft voor " + crime);
         }
     }
@@ -249,19 +249,19 @@ public class UserD : ModuleBase<SocketCommandContext>
             return;
         }
         bool crimecheck = false;
-        if (!Directory.Exists(Environment.CurrentDirectory + "\\users\\"))
+        if (!Directory.Exists(Environment.CurrentDirectory + "/users/"))
         {
-            Directory.CreateDirectory(Environment.CurrentDirectory + "\\users\\");
+            Directory.CreateDirectory(Environment.CurrentDirectory + "/users/");
         }
-        if (File.Exists(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+        if (File.Exists(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
         {
-            if (File.ReadAllText(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u") == "")
+            if (File.ReadAllText(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u") == "")
             {
                 crimecheck = false;
             }
             else
             {
-                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+                foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
                 {
                     string misdaad = s.Split(';')[0];
                     if (misdaad == crime)
@@ -273,7 +273,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         }
         else
         {
-            FileStream fs = File.Create(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u");
+            FileStream fs = File.Create(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u");
             fs.Dispose();
             crimecheck = false;
         }
@@ -284,7 +284,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         if (crimecheck == true)
         {
             string final = "";
-            foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u"))
+            foreach (string s in File.ReadAllLines(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u"))
             {
                 string misdaad = s.Split(';')[0];
                 string straf = s.Split(';')[1];
@@ -295,7 +295,7 @@ public class UserD : ModuleBase<SocketCommandContext>
                 }
                 final += misdaad + ";" + straf + ";" + vergeven + Environment.NewLine;
             }
-            File.WriteAllText(Environment.CurrentDirectory + "\\users\\" + user.Discriminator.ToString() + ".u", final);
+            File.WriteAllText(Environment.CurrentDirectory + "/users/" + user.Discriminator.ToString() + ".u", final);
             await ReplyAsync("U heeft " + user.Mention + " vergeven voor " + crime);
         }
     }

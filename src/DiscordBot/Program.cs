@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Discord.WebSocket;
 using Discord;
+using Discord.Net.Rest;
 
 using DiscordBot.Classes;
 
@@ -15,10 +16,15 @@ namespace DiscordBot
         /// </summary>
         public static void Main(string[] args) => new Program().MainAsync().GetAwaiter().GetResult();
         public static string RunningPath = AppDomain.CurrentDomain.BaseDirectory;
+        private DiscordSocketClient client;
 
         public async Task MainAsync()
         {
-            DiscordSocketClient client = new DiscordSocketClient();
+            DiscordSocketConfig config = new DiscordSocketConfig { GatewayIntents = GatewayIntents.Guilds | GatewayIntents.GuildMessages | GatewayIntents.DirectMessages | GatewayIntents.MessageContent };
+            string apiUrl = Environment.GetEnvironmentVariable("DISCORD_API_URL");
+            if (apiUrl != null)
+                config.RestClientProvider = url => DefaultRestClientProvider.Create()(apiUrl);
+            client = new DiscordSocketClient(config);
             client.Log += Log;
 
             // The saved lists are read before login and before the message handler is attached, so
@@ -33,7 +39,7 @@ namespace DiscordBot
 
             client.MessageReceived += MessageReceived;
 
-            string token = "YOUR_BOT_TOKEN";
+            string token = Environment.GetEnvironmentVariable("DISCORD_TOKEN");
 
             await client.LoginAsync(TokenType.Bot, token);
             await client.StartAsync();
@@ -44,6 +50,9 @@ namespace DiscordBot
 
         private async Task MessageReceived(SocketMessage message)
         {
+            // The bot's own messages (its help menus hold commands) are not commands.
+            if (message.Author.Id == client.CurrentUser.Id)
+                return;
             string[] Msg = BreakMessage(message);
 
             // Matching is exact and case-sensitive. "!Help" or a command with a trailing character

@@ -138,6 +138,17 @@ namespace DiscordBot.Classes
                     await Responses.Message(message, helpMessage);
                     return;
                 }
+                if (arg[0] == "convoy")
+                {
+                    helpMessage += "CONVOY HELP MENU\n";
+                    foreach (Commands command in ConvoyHelpList)
+                    {
+                        helpMessage = helpMessage + command.commandDetails + "\n";
+                    }
+                    helpMessage += "\n";
+                    await Responses.Message(message, helpMessage);
+                    return;
+                }
                 if (arg[0] == "skills")
                 {
                     await Skills(message);
@@ -330,7 +341,7 @@ namespace DiscordBot.Classes
                     MemberList.RemoveAt(i);
                     await Responses.Message(message, "Deleted");
                     userDeleted = true;
-                    MemberListClass.OutputMembersList();
+                    MemberListClass.MembersToFile();
                     break;
 
                 }
@@ -400,8 +411,8 @@ namespace DiscordBot.Classes
                 "CraftDemolitionHammer", "CraftToolSickle", "CraftToolAxe", "CraftToolPick",
                 "CraftToolKnife", "CraftToolHammer", "Alchemist", "Chef",
                 "CraftTorch", "CraftQuarterstaff", "CraftDagger", "CraftSpear",
-                "CraftBow", "CraftShield", "CcraftCrossbow", "CraftHammer",
-                "CraftMaceSkill", "CraftBattleaxe", "CraftSword", "Timezone",
+                "CraftBow", "CraftShield", "CraftCrossbow", "CraftHammer",
+                "CraftMace", "CraftBattleaxe", "CraftSword", "Timezone",
                 "Country"
             };
 

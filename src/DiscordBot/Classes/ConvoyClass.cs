@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using static DiscordBot.Classes.MemberListClass;
 using static DiscordBot.Classes.ConvoyListClass;
-using static DiscordBot.Classes.Commands;
 using System.Linq;
 using System.IO;
 
@@ -188,7 +187,7 @@ namespace DiscordBot.Classes
 
         public static void FileToConvoy()
         {
-            using (StreamReader file = new StreamReader("Resources\\convoylist.csv"))
+            using (StreamReader file = new StreamReader("../../" + @"/Resources/convoylist.csv"))
             {
                 string line;
                 while ((line = file.ReadLine()) != null)
@@ -203,8 +202,8 @@ namespace DiscordBot.Classes
 
         public static void ConvoysToFile()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\convoylist.csv", string.Empty);
-            using (StreamWriter writer = new StreamWriter("..\\..\\" + @"\Resources\convoylist.csv"))
+            System.IO.File.WriteAllText("../../" + @"/Resources/convoylist.csv", string.Empty);
+            using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/convoylist.csv"))
             {
                 foreach (ConvoyClass convoy in ConvoyList)
                 {
@@ -217,13 +216,13 @@ namespace DiscordBot.Classes
 
         public static void OutputConvoyList()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\convoylist.csv", string.Empty);
+            System.IO.File.WriteAllText("../../" + @"/Resources/convoylist.csv", string.Empty);
             string writer = "";
             foreach (ConvoyClass convoy in ConvoyList)
             {
                 writer += convoy.GetConvoyId.ToString() + "," + convoy.GetRequestingMember + "," + convoy.GetLocation + "," + convoy.GetStockString + "," + convoy.GetTotalWeight;
             }
-            using (StreamWriter file = new StreamWriter("..\\..\\" + @"\Resources\convoylist.csv"))
+            using (StreamWriter file = new StreamWriter("../../" + @"/Resources/convoylist.csv"))
             {
                 file.Write(writer);
             }

@@ -27,7 +27,7 @@ namespace DiscordBot.Classes
 
         public static void FileToEvents()
         {
-            using (StreamReader file = new StreamReader("Resources\\eventlist.csv"))
+            using (StreamReader file = new StreamReader("../../" + @"/Resources/eventlist.csv"))
             {
                 string line;
                 while ((line = file.ReadLine()) != null)
@@ -47,8 +47,8 @@ namespace DiscordBot.Classes
 
         public static void EventsToFile()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\eventlist.csv", string.Empty);
-            using (StreamWriter file = new StreamWriter("..\\..\\" + @"\Resources\eventlist.csv"))
+            System.IO.File.WriteAllText("../../" + @"/Resources/eventlist.csv", string.Empty);
+            using (StreamWriter file = new StreamWriter("../../" + @"/Resources/eventlist.csv"))
             {
                 for (int i = 0; i < EventList.Count; i++)
                 {
@@ -66,7 +66,7 @@ namespace DiscordBot.Classes
 
         public static void OutputEventList()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\eventlist.csv", string.Empty);
+            System.IO.File.WriteAllText("../../" + @"/Resources/eventlist.csv", string.Empty);
             string file = "";
             for (int i = 0; i < EventList.Count; i++)
             {
@@ -78,7 +78,7 @@ namespace DiscordBot.Classes
                     "," + EventList[i].StartTime +
                     "," + EventList[i].LeadMember);
             }
-            using (StreamWriter writer = new StreamWriter("..\\..\\" + @"\Resources\eventlist.csv"))
+            using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/eventlist.csv"))
             {
                 writer.Write(file);
             }
@@ -173,6 +173,8 @@ namespace DiscordBot.Classes
                     match = true;
                     response += "Removed " + thisEvent.createdEvent + " scheduled for " + thisEvent.startTime +". EventID: " + thisEvent.eventId;
                     EventMembers.ClearEventMembers(thisEvent);
+                    EventMembers.EventMembersToFile();
+                    EventMembers.AcceptedMembersToFile();
                     EventListClass.EventList.Remove(thisEvent);
                     EventListClass.EventsToFile();
                     break;
@@ -431,7 +433,7 @@ namespace DiscordBot.Classes
 
         public static void FileToEventMembers()
         {
-            using (StreamReader file = new StreamReader("Resources\\eventmemberslist.csv"))
+            using (StreamReader file = new StreamReader("../../" + @"/Resources/eventmemberslist.csv"))
             {
                 string line;
                 while((line = file.ReadLine()) != null)
@@ -445,8 +447,8 @@ namespace DiscordBot.Classes
 
         public static void EventMembersToFile()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\eventmemberslist.csv", string.Empty);
-            using (StreamWriter file = new StreamWriter("..\\..\\" + @"\Resources\eventmemberslist.csv"))
+            System.IO.File.WriteAllText("../../" + @"/Resources/eventmemberslist.csv", string.Empty);
+            using (StreamWriter file = new StreamWriter("../../" + @"/Resources/eventmemberslist.csv"))
             {
                 for (int i = 0; i < EventMembersList.Count; i++)
                 {
@@ -458,13 +460,13 @@ namespace DiscordBot.Classes
 
         public static void OutputEventMembersList()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\eventmemberslist.csv", string.Empty);
+            System.IO.File.WriteAllText("../../" + @"/Resources/eventmemberslist.csv", string.Empty);
             string file = "";
             for (int i = 0; i < EventMembersList.Count; i++)
             {
                 file += (EventMembersList[i].GetMember + "," + Convert.ToInt32(EventMembersList[i].GetEvent));
             }
-            using (StreamWriter writer = new StreamWriter("..\\..\\" + @"\Resources\eventmemberslist.csv"))
+            using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/eventmemberslist.csv"))
             {
                 writer.Write(file);
             }
@@ -473,7 +475,7 @@ namespace DiscordBot.Classes
 
         public static void FileToAcceptedMembers()
         {
-            using (StreamReader file = new StreamReader("Resources\\acceptedmemberslist.csv"))
+            using (StreamReader file = new StreamReader("../../" + @"/Resources/acceptedmemberslist.csv"))
             {
                 string line;
                 while ((line = file.ReadLine()) != null)
@@ -487,8 +489,8 @@ namespace DiscordBot.Classes
 
         public static void AcceptedMembersToFile()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\acceptedmemberslist.csv", string.Empty);
-            using (StreamWriter file = new StreamWriter("..\\..\\" + @"\Resources\acceptedmemberslist.csv"))
+            System.IO.File.WriteAllText("../../" + @"/Resources/acceptedmemberslist.csv", string.Empty);
+            using (StreamWriter file = new StreamWriter("../../" + @"/Resources/acceptedmemberslist.csv"))
             {
                 for (int i = 0; i < AcceptedMembersList.Count; i++)
                 {
@@ -500,13 +502,13 @@ namespace DiscordBot.Classes
 
         public static void OutputAcceptedMembersList()
         {
-            System.IO.File.WriteAllText("..\\..\\" + @"\Resources\acceptedmemberslist.csv", string.Empty);
+            System.IO.File.WriteAllText("../../" + @"/Resources/acceptedmemberslist.csv", string.Empty);
             string file = "";
             for (int i = 0; i < AcceptedMembersList.Count; i++)
             {
                 file += (AcceptedMembersList[i].GetMember + "," + Convert.ToInt32(AcceptedMembersList[i].GetEvent));
             }
-            using (StreamWriter writer = new StreamWriter("..\\..\\" + @"\Resources\acceptedmemberslist.csv"))
+            using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/acceptedmemberslist.csv"))
             {
                 writer.Write(file);
             }

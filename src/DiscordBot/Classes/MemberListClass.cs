@@ -39,8 +39,8 @@ namespace DiscordBot.Classes
         /// </summary>
         public static void FileToMembers()
         {
-            string relpath = @".\Resources\memberList.csv";
-            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"..\..\" + relpath));
+            string relpath = @"./Resources/memberList.csv";
+            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"../../" + relpath));
             using (StreamReader reader = new StreamReader(filename))
             {
                 string line;
@@ -64,17 +64,15 @@ namespace DiscordBot.Classes
                         (tier)Enum.Parse(typeof(tier), temp[6]),
                         (tier)Enum.Parse(typeof(tier), temp[7]),
                         (tier)Enum.Parse(typeof(tier), temp[8]),
-                        (tier)Enum.Parse(typeof(tier), temp[9]),
                         (tier)Enum.Parse(typeof(tier), temp[10]),
-                        (tier)Enum.Parse(typeof(tier), temp[11]),
-                        (tier)Enum.Parse(typeof(tier), temp[12]),
                         (tier)Enum.Parse(typeof(tier), temp[13]),
+                        (tier)Enum.Parse(typeof(tier), temp[11]),
+                        (tier)Enum.Parse(typeof(tier), temp[9]),
+                        (tier)Enum.Parse(typeof(tier), temp[12]),
                         (tier)Enum.Parse(typeof(tier), temp[14]),
-                        (tier)Enum.Parse(typeof(tier), temp[10]),
                         (tier)Enum.Parse(typeof(tier), temp[15]),
                         (tier)Enum.Parse(typeof(tier), temp[16]),
                         (tier)Enum.Parse(typeof(tier), temp[17]),
-                        (tier)Enum.Parse(typeof(tier), temp[9]),
                         (tier)Enum.Parse(typeof(tier), temp[18]),
                         (tier)Enum.Parse(typeof(tier), temp[19]),
                         (tier)Enum.Parse(typeof(tier), temp[20]),
@@ -106,7 +104,8 @@ namespace DiscordBot.Classes
                         (tier)Enum.Parse(typeof(tier), temp[46]),
                         (tier)Enum.Parse(typeof(tier), temp[47]),
                         (tier)Enum.Parse(typeof(tier), temp[48]),
-                        //drop temp[49] and temp[50], they were supposed to be base class/weapon for repair purposes
+                        (tier)Enum.Parse(typeof(tier), temp[49]),
+                        (tier)Enum.Parse(typeof(tier), temp[50]),
                         temp[51],
                         temp[52],
                         temp[53],
@@ -127,8 +126,8 @@ namespace DiscordBot.Classes
         /// </summary>
         public static void MembersToFile()
         {
-            string relpath = @".\Resources\memberList.csv";
-            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"..\..\"+relpath));
+            string relpath = @"./Resources/memberList.csv";
+            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"../../"+relpath));
 
             // The file is emptied before it is rewritten. An exception while writing leaves a
             // short or empty file, and the previous contents are gone.
@@ -165,8 +164,8 @@ namespace DiscordBot.Classes
         /// </summary>
         public static void OutputMembersList()
         {
-            string relpath = @".\Resources\memberList.csv";
-            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"..\..\" + relpath));
+            string relpath = @"./Resources/memberList.csv";
+            string filename = Path.GetFullPath(Path.Combine(Program.RunningPath, @"../../" + relpath));
 
             string csv = "";
             for (int i = 0; i < MemberList.Count; i++)

@@ -11,7 +11,7 @@ namespace DiscordBot.Classes
         /// The text is wrapped in triple backticks, so Discord shows it in a monospace block. This
         /// is what makes the padded columns in Roles line up.
         /// </summary>
-        public async static Task Message(SocketMessage message, string text1, string text2)
+        public async static Task Message(SocketMessage message, string text1, string text2 = null)
         {
             await message.Channel.SendMessageAsync("```" + text1 + "```");
         }
