@@ -37,8 +37,8 @@ long lastActivity = Environment.TickCount64;
 // Snowflakes from the current time, as Discord makes them: Discord.Net reads creation times from them.
 string NewId() => ((((ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1420070400000UL) << 22)
     + (ulong)(Interlocked.Increment(ref counter) & 0x3FFFFF)).ToString();
-JsonArray List(string name) => guild[name].AsArray();
-JsonObject Find(string list, Func<JsonObject, bool> match) => List(list).Select(n => n.AsObject()).FirstOrDefault(match);
+JsonArray Entries(string name) => guild[name].AsArray();
+JsonObject Find(string list, Func<JsonObject, bool> match) => Entries(list).Select(n => n.AsObject()).FirstOrDefault(match);
 JsonObject Member(string userId) => Find("members", m => (string)m["user"]["id"] == userId);
 JsonObject MemberNamed(string name) => Find("members", m => (string)m["user"]["username"] == name);
 JsonObject Channel(string id) => Find("channels", c => (string)c["id"] == id);
@@ -202,10 +202,10 @@ app.MapPost("/api/v10/guilds/{guild}/channels", async (HttpContext ctx) =>
         channel = new JsonObject
         {
             ["id"] = NewId(), ["type"] = body["type"]?.DeepClone() ?? 0, ["name"] = body["name"]?.DeepClone(),
-            ["position"] = List("channels").Count, ["permission_overwrites"] = body["permission_overwrites"]?.DeepClone() ?? new JsonArray(),
+            ["position"] = Entries("channels").Count, ["permission_overwrites"] = body["permission_overwrites"]?.DeepClone() ?? new JsonArray(),
             ["parent_id"] = null, ["last_message_id"] = null
         };
-        List("channels").Add(channel);
+        Entries("channels").Add(channel);
         channel = InGuild(channel);
     }
     return await Changed("CHANNEL_CREATE", channel, Results.Json(channel, json));
@@ -219,7 +219,7 @@ app.MapDelete("/api/v10/channels/{id}", async (string id) =>
         channel = Channel(id);
         if (channel == null)
             return Results.NotFound();
-        List("channels").Remove(channel);
+        Entries("channels").Remove(channel);
         channel = InGuild(channel);
     }
     return await Changed("CHANNEL_DELETE", channel, Results.Json(channel, json));
@@ -280,7 +280,7 @@ app.Map("/gateway", async (HttpContext ctx) =>
                     lock (gate)
                     {
                         if (Member((string)bot["id"]) == null)
-                            List("members").Add(new JsonObject
+                            Entries("members").Add(new JsonObject
                             {
                                 ["user"] = bot.DeepClone(), ["roles"] = new JsonArray(), ["joined_at"] = DateTimeOffset.UtcNow.ToString("o"),
                                 ["deaf"] = false, ["mute"] = false, ["flags"] = 0
