@@ -106,9 +106,13 @@ partial class Program
                         // settled.
                         if (_weapon[opponent] != "")
                         {
-                            // Any result that is not a win for the clicker, including a tie, goes
-                            // to the else branch and is paid to the opponent.
-                            if (button.Data.CustomId == "rock" && _weapon[opponent] == "scissors" ||
+                            // A tie moves no stake. Any other result that is not a win for the
+                            // clicker goes to the else branch and is paid to the opponent.
+                            if (button.Data.CustomId == _weapon[opponent])
+                            {
+                                await interaction.Channel.SendMessageAsync("<@" + interaction.User.Id + "> <@" + opponent.Id + "> Tie!");
+                            }
+                            else if (button.Data.CustomId == "rock" && _weapon[opponent] == "scissors" ||
                                 button.Data.CustomId == "paper" && _weapon[opponent] == "rock" ||
                                 button.Data.CustomId == "scissors" && _weapon[opponent] == "paper")
                             {
@@ -134,6 +138,9 @@ partial class Program
                                 _balances[interaction.User.Id] -= stake;
                                 SaveData(interaction.GuildId.GetValueOrDefault());
                             }
+                            // The round is settled, so both picks go back to empty.
+                            _weapon[interaction.User] = "";
+                            _weapon[opponent] = "";
                         }
                     }
                 }

@@ -81,6 +81,10 @@ public class CommandBotTests(BotsFixture bots)
         Assert.Equal($"<@{Alice}> Won!", Assert.Single(await bots.Click("bob", "scissors")).Content);
         Assert.Equal(10, Balance(Alice));
         Assert.Equal(-10, Balance(Bob));
+        Assert.Empty(await bots.Click("bob", "rock"));
+        Assert.Equal($"<@{Alice}> <@{Bob}> Tie!", Assert.Single(await bots.Click("alice", "rock")).Content);
+        Assert.Equal(10, Balance(Alice));
+        Assert.Equal(-10, Balance(Bob));
 
         bots.RestartCommandBot();
 
