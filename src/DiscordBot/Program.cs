@@ -129,6 +129,11 @@ namespace DiscordBot
                         await Classes.EventMembers.EventAcceptMember(message, Msg[1]);
                         break;
                     }
+                case "!leaveevent":
+                    {
+                        await Classes.EventMembers.EventDenyMember(message, Msg[1]);
+                        break;
+                    }
                 case "!createconvoy":
                     {
                         await ConvoyClass.CreateConvoy(message, Msg[1]);

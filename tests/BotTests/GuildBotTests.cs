@@ -110,6 +110,18 @@ public class GuildBotTests(BotsFixture bots)
     }
 
     [Fact]
+    public async Task AcceptedMembersLeaveAnEvent()
+    {
+        await Say("!createuser Sue Healer 2");
+        await Say("!newevent RedHG Gorge 5 21:00 Sue");
+        string id = BotsFixture.IdOn(await Say("!events"), "Gorge");
+        await Say($"!joinevent Sue {id}");
+        await Say($"!eventaccept Sue {id}");
+        Assert.Contains("Player Sue has been removed from event RedHG at 21:00", await Say($"!leaveevent Sue {id}"));
+        Assert.DoesNotContain("Sue", (await Say($"!eventinfo {id}")).Split("Players accepted into Event.")[1]);
+    }
+
+    [Fact]
     public async Task ConvoysAreRequestedEditedAndRemoved()
     {
         await Say("!createuser Cal Trader 1");
