@@ -81,7 +81,7 @@ partial class Program
     }
 
     /// <summary>
-    /// >embed title description label reply [label reply]...: an embed with one button a label,
+    /// >embed title description label reply [label reply]...: an embed with one button per label,
     /// whose custom id is the label; a click answers with the reply ("_ _": no reply).
     /// </summary>
     async Task EmbedAsync(ICommandContext context, object[] args, IServiceProvider services, CommandInfo command)

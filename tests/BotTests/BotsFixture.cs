@@ -35,10 +35,10 @@ public sealed class BotsFixture : IDisposable
         apiUrl = http.BaseAddress + "api/v10/";
         standIn = Start(Path.Combine(Root, "stubs/DiscordStandIn/bin/Debug/net10.0/DiscordStandIn.dll"), Root, null, "--urls", http.BaseAddress.ToString());
 
-        string build = Path.Combine(GuildBotFolder, "bin", "Debug");
-        foreach (string file in Directory.GetFiles(Path.Combine(Root, "src/DiscordBot/bin/Debug"), "*", SearchOption.AllDirectories))
+        string build = Path.Combine(GuildBotFolder, "bin", "Debug"), built = Path.Combine(Root, "src/DiscordBot/bin/Debug");
+        foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
         {
-            string copy = Path.Combine(build, Path.GetRelativePath(Path.Combine(Root, "src/DiscordBot/bin/Debug"), file));
+            string copy = Path.Combine(build, Path.GetRelativePath(built, file));
             Directory.CreateDirectory(Path.GetDirectoryName(copy));
             File.Copy(file, copy);
         }
