@@ -36,10 +36,10 @@ public class HelpCommand : ModuleBase<SocketCommandContext>
                 await ReplyAsync("Tests the bot. Correct output: Test Finished. + the string you passed as parameter.");
                 break;
             case ">gri":
-                await ReplyAsync("Gets the Role ID of the passed parameter. Example: >GRI " + Context.Guild.GetRole(366298374875512834).Mention);
+                await ReplyAsync("Gets the Role ID of the passed parameter. Example: >GRI " + Context.Guild?.GetRole(366298374875512834)?.Mention);
                 break;
             case ">gci":
-                await ReplyAsync("Gets the Channel ID of the passed parameter. Example: >GCI " + Context.Guild.GetChannel(365877711606120468).ToString());
+                await ReplyAsync("Gets the Channel ID of the passed parameter. Example: >GCI " + Context.Guild?.GetChannel(365877711606120468)?.ToString());
                 break;
             case ">grondwet":
                 await ReplyAsync("Gives you a link to the Constitution.");
@@ -48,10 +48,10 @@ public class HelpCommand : ModuleBase<SocketCommandContext>
                 await ReplyAsync("Gives you the user data about the mentioned user. Role extra: Strafblad if your role is Rechtssecretaris.");
                 break;
             case ">startvoting":
-                await ReplyAsync("Grants everyone access to the " + Context.Guild.GetChannel(365877711606120468).ToString() + " channel. ONLY FOR THE SERVER ADMIN");
+                await ReplyAsync("Grants everyone access to the " + Context.Guild?.GetChannel(365877711606120468)?.ToString() + " channel. ONLY FOR THE SERVER ADMIN");
                 break;
             case ">stopvoting":
-                await ReplyAsync("Forfeits everyone access to the " + Context.Guild.GetChannel(365877711606120468).ToString() + " channel. ONLY FOR THE SERVER ADMIN");
+                await ReplyAsync("Forfeits everyone access to the " + Context.Guild?.GetChannel(365877711606120468)?.ToString() + " channel. ONLY FOR THE SERVER ADMIN");
                 break;
             case ">addcrime":
                 await ReplyAsync("Adds a crime to someone's police sheet. Example: >AddCrime " + Context.User.Mention + " betrayal");
@@ -67,6 +67,9 @@ public class HelpCommand : ModuleBase<SocketCommandContext>
                 break;
             case ">helpcommand":
                 await ReplyAsync("Shows the help about one specific command. Example: >helpcommand >GRI");
+                break;
+            default:
+                await ReplyAsync("No help about " + command + ". Example: >helpcommand >GRI");
                 break;
         }
     }

@@ -77,6 +77,7 @@ partial class Program
                 if (_activegames.Values.Contains(interaction.User))
                 {
                     await interaction.Channel.SendMessageAsync("<@" + interaction.User.Id + "> Rejected.");
+                    _activegames.Remove(_activegames.First(x => x.Value.Equals(interaction.User)).Key);
                 }
                 else
                 {
@@ -418,7 +419,7 @@ partial class Program
         do
         {
             string url = $"https://www.googleapis.com/youtube/v3/commentThreads?part=snippet&videoId={videoId}&key={apiKey}&maxResults=100&pageToken={nextPageToken}";
-            HttpResponseMessage response = await _httpClient.GetAsync(url);
+            using HttpResponseMessage response = await _httpClient.GetAsync(url);
 
             // On a failed status the comments gathered so far are returned, not an error.
             if (!response.IsSuccessStatusCode)

@@ -91,12 +91,7 @@ public class UserD : ModuleBase<SocketCommandContext>
     public async Task svoting()
     {
         Discord.WebSocket.SocketGuildUser u = (Discord.WebSocket.SocketGuildUser)Context.User;
-        List<Discord.WebSocket.SocketRole> Roles = new List<Discord.WebSocket.SocketRole>();
-        foreach (Discord.WebSocket.SocketRole r in u.Roles)
-        {
-            Roles.Add(r);
-        }
-        if (Roles.Contains(u.Guild.GetRole(366298374875512834)))
+        if (u.GuildPermissions.Administrator)
         {
             foreach (Discord.WebSocket.SocketGuildUser us in u.Guild.Users)
             {
@@ -110,12 +105,7 @@ public class UserD : ModuleBase<SocketCommandContext>
     public async Task ssvoting()
     {
         Discord.WebSocket.SocketGuildUser u = (Discord.WebSocket.SocketGuildUser)Context.User;
-        List<Discord.WebSocket.SocketRole> Roles = new List<Discord.WebSocket.SocketRole>();
-        foreach (Discord.WebSocket.SocketRole r in u.Roles)
-        {
-            Roles.Add(r);
-        }
-        if (Roles.Contains(u.Guild.GetRole(366298374875512834)))
+        if (u.GuildPermissions.Administrator)
         {
             foreach (Discord.WebSocket.SocketGuildUser us in u.Guild.Users)
             {
@@ -129,18 +119,21 @@ public class UserD : ModuleBase<SocketCommandContext>
                     await us.RemoveRoleAsync(u.Guild.GetRole(366298374875512834));
                     await Context.Channel.SendMessageAsync("Removed role " + u.Guild.GetRole(366298374875512834).ToString() + " from user " + us.ToString());
                 }
-                List<Discord.WebSocket.SocketTextChannel> channels = us.Guild.TextChannels.ToList();
-                ulong id = 0;
-                foreach (Discord.WebSocket.SocketTextChannel ch in channels)
+            }
+            List<Discord.WebSocket.SocketTextChannel> channels = u.Guild.TextChannels.ToList();
+            ulong id = 0;
+            foreach (Discord.WebSocket.SocketTextChannel ch in channels)
+            {
+                if (ch.Name == "voting")
                 {
-                    if (ch.Name == "voting")
-                    {
-                        await ch.DeleteAsync();
-                        Discord.Rest.RestChannel rc = await us.Guild.CreateTextChannelAsync("voting");
-                        id = rc.Id;
-                    }
+                    await ch.DeleteAsync();
+                    Discord.Rest.RestChannel rc = await u.Guild.CreateTextChannelAsync("voting");
+                    id = rc.Id;
                 }
-                Discord.WebSocket.SocketTextChannel stc = us.Guild.GetTextChannel(id);
+            }
+            Discord.WebSocket.SocketTextChannel stc = u.Guild.GetTextChannel(id);
+            if (stc != null)
+            {
                 await stc.AddPermissionOverwriteAsync(u.Guild.GetRole(365877963432132619),
                         new OverwritePermissions(PermValue.Allow, PermValue.Allow, PermValue.Deny, PermValue.Deny, PermValue.Deny, PermValue.Inherit, PermValue.Inherit,
                         PermValue.Inherit, PermValue.Inherit, PermValue.Inherit, PermValue.Inherit, PermValue.Inherit, PermValue.Inherit, PermValue.Inherit, PermValue.Inherit,

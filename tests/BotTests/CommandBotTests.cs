@@ -52,6 +52,7 @@ public class CommandBotTests(BotsFixture bots)
         Assert.Contains("Added role Stemrecht to user ⁦carol⁩#1003", started);
         Assert.EndsWith("Finished. Start the vote.", started);
         Assert.Contains("<@&366298374875512834>", await Say("alice", ">User <@carol>"));
+        Assert.Empty(await bots.Say("carol", ">StopVoting"));
         string stopped = await Say("alice", ">StopVoting");
         Assert.Contains("Removed role Stemrecht from user ⁦carol⁩#1003", stopped);
         Assert.EndsWith("Stopped the vote.", stopped);
