@@ -29,6 +29,7 @@ public class GuildBotTests(BotsFixture bots)
     [Fact]
     public async Task CreateUserWritesTheMemberOnce()
     {
+        Assert.Contains("There is an error in the syntax", await Say("!createuser Cara"));
         Assert.Contains("Created Member\nName: Cara\nRole: Healer", await Say("!createuser Cara Healer 2"));
         Assert.Contains("User Exists", await Say("!createuser Cara Tank 1"));
         Assert.Single(File.ReadAllLines(bots.MemberFile), line => line.StartsWith("Cara,"));
@@ -57,6 +58,7 @@ public class GuildBotTests(BotsFixture bots)
     {
         await Say("!createuser Eve Healer 2");
         Assert.Contains("Eve's guild changed to: RUIN", await Say("!edituser Eve Guild RUIN"));
+        Assert.Contains("Not a valid Guild", await Say("!edituser Eve Guild Nowhere"));
         Assert.Contains("Eve's subclass is now Bow", await Say("!edituser Eve Weapon Bow"));
         Assert.Contains("Eve's Mining tier is now set at Expert", await Say("!edituser Eve Mining 5"));
         Assert.Contains("Eve's CraftCrossbow tier is now set at Master", await Say("!edituser Eve CraftCrossbow 6"));
@@ -92,6 +94,7 @@ public class GuildBotTests(BotsFixture bots)
     {
         await Say("!createuser Lea Healer 2");
         Assert.Contains("LOCATION:     Fort", await Say("!newevent GvG Fort 20 18:00 Lea"));
+        Assert.Contains("There is an error in the syntax", await Say("!newevent GvG Bay 20 18:00 Nobody"));
         string id = BotsFixture.IdOn(await Say("!events"), "Fort");
         Assert.Contains("Removed GvG scheduled for 18:00. EventID: " + id, await Say("!deleteevent " + id));
         Assert.DoesNotContain("Fort", await Say("!events"));
@@ -125,8 +128,10 @@ public class GuildBotTests(BotsFixture bots)
     public async Task ConvoysAreRequestedEditedAndRemoved()
     {
         await Say("!createuser Cal Trader 1");
+        Assert.Contains("There is an error in the syntax", await Say("!createconvoy"));
         Assert.Contains("NEW CONVOY REQUEST ADDED\nRequest made by:   Cal", await Say("!createconvoy Cal Lymhurst Hides 500"));
         string id = BotsFixture.IdOn(await Say("!convoy"), "Requester: Cal ");
+        Assert.Contains("There is an error in the syntax", await Say($"!editconvoy {id}"));
         Assert.Contains("CONVOY REQUEST MODIFIED", await Say($"!editconvoy {id} Cal Martlock Ore 900"));
         Assert.Matches($@"ID: {id} +Requester: Cal +Location: Martlock +Stock: Ore", await Say("!convoy"));
         Assert.Contains("Removed convoy with ID of " + id, await Say("!deleteconvoy " + id));

@@ -289,18 +289,18 @@ namespace DiscordBot.Classes
             List<String> arg = BreakArgument(msg);
             Array guildEnums = Enum.GetValues(typeof(guildType));
 
-            string role = arg[1];
-            string intGuild = arg[2];
+            string role = arg.ElementAtOrDefault(1);
+            string intGuild = arg.ElementAtOrDefault(2);
 
             foreach (Member member in MemberList)
             {
-                if (member.AvatarName == arg[0])
+                if (member.AvatarName == arg.ElementAtOrDefault(0))
                 {
                     await Responses.Message(message, "User Exists");
                     return;
                 }
             }
-            if (arg.Count == 3 || arg[1] != null || arg[2] != null)
+            if (arg.Count == 3 && arg[1] != null && arg[2] != null)
             {
                 Member newMember = new Member(arg[0], arg[1], arg[2]);
                 MemberList.Add(newMember);
@@ -519,7 +519,7 @@ namespace DiscordBot.Classes
                             properties[j].SetValue(MemberList[i], (tier)Enum.Parse(typeof(tier), arg[2]));
                             MemberListClass.MembersToFile();
                             await Responses.Message(message, arg[0] + "'s " + stringMatch[j] + " tier is now set at "
-                                + Enum.GetName(typeof(tier), int.Parse(arg[2])), ".");
+                                + properties[j].GetValue(MemberList[i]), ".");
                             return;
                         }
                     }
@@ -565,7 +565,7 @@ namespace DiscordBot.Classes
             
                 foreach (Member member in MemberList)
                 {
-                    if ((int)member.GetType().GetProperty(confirmedProperty.Name.ToString()).GetValue(member, null) >= int.Parse(arg[1]))
+                    if ((int)member.GetType().GetProperty(confirmedProperty.Name.ToString()).GetValue(member, null) >= (int)Enum.Parse(typeof(tier), arg[1]))
                     {
                         response += member.AvatarName.PadRight(20) + confirmedProperty.GetValue(member) + "\n";
                     }
@@ -587,7 +587,7 @@ namespace DiscordBot.Classes
 
             foreach (tier enumType in Enum.GetValues(typeof(tier)))
             {
-                if (enumType == (tier)Enum.Parse(typeof(tier), verString)) return true;
+                if (Enum.TryParse(verString, out tier parsed) && enumType == parsed) return true;
             }
             return false;
         }
@@ -601,7 +601,7 @@ namespace DiscordBot.Classes
 
             foreach (guildType enumType in Enum.GetValues(typeof(guildType)))
             {
-                if (enumType == (guildType)Enum.Parse(typeof(guildType), verString)) return true;
+                if (Enum.TryParse(verString, out guildType parsed) && enumType == parsed) return true;
             }
             return false;
         }
@@ -635,7 +635,7 @@ namespace DiscordBot.Classes
                 {
                     int firstCharacter = stringToTest.IndexOf(' ');
                     int endCharacter = stringToTest.IndexOf(' ', firstCharacter + 1);
-                    stringList.Add(stringToTest.Substring(firstCharacter + 1, endCharacter - 1));
+                    stringList.Add(stringToTest.Substring(firstCharacter + 1, endCharacter - firstCharacter - 1));
 
                     Regex re = new Regex(@"\s(\S*)");
                     stringToTest = re.Replace(stringToTest, "", 1);

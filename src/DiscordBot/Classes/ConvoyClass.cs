@@ -49,7 +49,7 @@ namespace DiscordBot.Classes
         public static async Task CreateConvoy(SocketMessage message, string msg)
         {
             List<string> arg = Commands.BreakArgument(msg);
-            bool memberValidation = Member.ValidateMemberName(arg[0]);
+            bool memberValidation = arg.Count == 4 && Member.ValidateMemberName(arg[0]);
             string response = "";
             if (!(arg.Count == 4) || !memberValidation)
             {
@@ -71,11 +71,11 @@ namespace DiscordBot.Classes
         {
             List<string> arg = Commands.BreakArgument(msg);
             bool idValidation = false;
-            bool memberValidation = Member.ValidateMemberName(arg[1]);
+            bool memberValidation = arg.Count == 5 && Member.ValidateMemberName(arg[1]);
             string response = "";
             foreach (ConvoyClass convoy in ConvoyList)
             {
-                if (convoy.convoyId.ToString() == arg[0])
+                if (convoy.convoyId.ToString() == arg.ElementAtOrDefault(0))
                 {
                     idValidation = true;
                 }
@@ -220,7 +220,7 @@ namespace DiscordBot.Classes
             string writer = "";
             foreach (ConvoyClass convoy in ConvoyList)
             {
-                writer += convoy.GetConvoyId.ToString() + "," + convoy.GetRequestingMember + "," + convoy.GetLocation + "," + convoy.GetStockString + "," + convoy.GetTotalWeight;
+                writer += convoy.GetConvoyId.ToString() + "," + convoy.GetRequestingMember.AvatarName + "," + convoy.GetLocation + "," + convoy.GetStockString + "," + convoy.GetTotalWeight + Environment.NewLine;
             }
             using (StreamWriter file = new StreamWriter("../../" + @"/Resources/convoylist.csv"))
             {

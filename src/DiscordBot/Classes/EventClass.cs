@@ -76,7 +76,7 @@ namespace DiscordBot.Classes
                     "," + EventList[i].GetLocation +
                     "," + Convert.ToInt32(EventList[i].MaxPlayers) +
                     "," + EventList[i].StartTime +
-                    "," + EventList[i].LeadMember);
+                    "," + EventList[i].LeadMember.AvatarName + Environment.NewLine);
             }
             using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/eventlist.csv"))
             {
@@ -137,7 +137,8 @@ namespace DiscordBot.Classes
             List<string> arg = Commands.BreakArgument(msg);
             string response = "";
             
-            if (!(arg.Count == 5))
+            if (!(arg.Count == 5) || !Enum.TryParse(typeof(eventType), arg[0], out _) || !int.TryParse(arg[2], out _)
+                || !Member.ValidateMemberName(arg[4]))
             {
                 await Responses.Error(message, Responses.errorSyntax);
                 return;
@@ -159,7 +160,7 @@ namespace DiscordBot.Classes
         {
             List<string> arg = Commands.BreakArgument(msg);
             string response = "";
-            int argId = int.Parse(arg[0]);
+            int argId = arg.Count == 1 ? int.Parse(arg[0]) : -1;
             bool match = false;
             if (!(arg.Count == 1))
             {
@@ -237,6 +238,7 @@ namespace DiscordBot.Classes
                 if (lineCounter > 2)
                 {
                     response += "\n";
+                    lineCounter = 0;
                 }
                 response += memberName.PadRight(20);
                 lineCounter++;
@@ -251,6 +253,7 @@ namespace DiscordBot.Classes
                     if (lineCounter > 2)
                     {
                         response += "\n";
+                        lineCounter = 0;
                     }
                     response += thisEventMember.GetMember.AvatarName.PadRight(20);
                     lineCounter++;
@@ -464,7 +467,7 @@ namespace DiscordBot.Classes
             string file = "";
             for (int i = 0; i < EventMembersList.Count; i++)
             {
-                file += (EventMembersList[i].GetMember + "," + Convert.ToInt32(EventMembersList[i].GetEvent));
+                file += (EventMembersList[i].GetMember.AvatarName + "," + EventMembersList[i].GetEvent.CreatedEventId + Environment.NewLine);
             }
             using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/eventmemberslist.csv"))
             {
@@ -506,7 +509,7 @@ namespace DiscordBot.Classes
             string file = "";
             for (int i = 0; i < AcceptedMembersList.Count; i++)
             {
-                file += (AcceptedMembersList[i].GetMember + "," + Convert.ToInt32(AcceptedMembersList[i].GetEvent));
+                file += (AcceptedMembersList[i].GetMember.AvatarName + "," + AcceptedMembersList[i].GetEvent.CreatedEventId + Environment.NewLine);
             }
             using (StreamWriter writer = new StreamWriter("../../" + @"/Resources/acceptedmemberslist.csv"))
             {

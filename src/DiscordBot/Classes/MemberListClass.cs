@@ -186,7 +186,8 @@ namespace DiscordBot.Classes
                 + "," + MemberList[i].CraftDagger + "," + MemberList[i].CraftSpear + "," + MemberList[i].CraftBow + "," + MemberList[i].CraftShield
                 + "," + MemberList[i].CraftCrossbow + "," + MemberList[i].CraftHammer + "," + MemberList[i].CraftMace + "," + MemberList[i].CraftBattleaxe
                 + "," + MemberList[i].CraftSword + "," + MemberList[i].Role + "," + MemberList[i].Build
-                + "," + MemberList[i].HeadEquipment + "," + MemberList[i].ChestEquipment + "," + MemberList[i].BootsEquipment;
+                + "," + MemberList[i].HeadEquipment + "," + MemberList[i].ChestEquipment + "," + MemberList[i].BootsEquipment
+                + "," + MemberList[i].Country + "," + MemberList[i].Timezone + Environment.NewLine;
             }
 
             using (var tw = new StreamWriter(filename))
