@@ -21,8 +21,8 @@ public class TestCommand : ModuleBase<SocketCommandContext>
         await ReplyAsync(role.Id.ToString());
     }
     [Command("GCI"), Summary("Get Channel ID")]
-    public async Task GCIAsync([Summary("Channel")]Discord.WebSocket.SocketChannel role)
+    public async Task GCIAsync([Summary("Channel")]Discord.WebSocket.SocketChannel channel)
     {
-        await ReplyAsync(role.Id.ToString());
+        await ReplyAsync(channel.Id.ToString());
     }
 }

@@ -88,7 +88,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         return output;
     }
     [Command("StartVoting"), Summary("Starts the voting. Only for Admin.")]
-    public async Task svoting()
+    public async Task StartVoting()
     {
         Discord.WebSocket.SocketGuildUser u = (Discord.WebSocket.SocketGuildUser)Context.User;
         if (u.GuildPermissions.Administrator)
@@ -102,7 +102,7 @@ public class UserD : ModuleBase<SocketCommandContext>
         }
     }
     [Command("StopVoting"), Summary("Stops the voting. Only for Admin")]
-    public async Task ssvoting()
+    public async Task StopVoting()
     {
         Discord.WebSocket.SocketGuildUser u = (Discord.WebSocket.SocketGuildUser)Context.User;
         if (u.GuildPermissions.Administrator)
