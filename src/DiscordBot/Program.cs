@@ -168,31 +168,28 @@ namespace DiscordBot
             string[] TempMsg = new string[2];
 
             string RawMessage = message.ToString();
-            int NickPos = RawMessage.IndexOf('!');
+            int PrefixPos = RawMessage.IndexOf('!');
             // With no '!', both elements stay null. The switch in MessageReceived then matches no
             // case, so the message is ignored.
-            if (NickPos == -1)
+            if (PrefixPos == -1)
                 return TempMsg;
             // Searching from the '!' means a space earlier in the message cannot be mistaken for
             // the end of the command.
-            int CmdPos = RawMessage.IndexOf(' ', NickPos);
+            int CmdPos = RawMessage.IndexOf(' ', PrefixPos);
 
             // No arguments follow the command
             if (CmdPos == -1)
             {
-                CmdPos = message.ToString().Length;
-                TempMsg[0] = RawMessage.Substring(NickPos, CmdPos - NickPos);
+                CmdPos = RawMessage.Length;
+                TempMsg[0] = RawMessage.Substring(PrefixPos, CmdPos - PrefixPos);
                 // A command with no arguments passes null as its argument, so each handler
                 // receives null rather than an empty string.
                 TempMsg[1] = null;
                 return TempMsg;
             }
 
-            int StringSt = CmdPos;
-            int StringLen = message.ToString().Length - CmdPos;
-
-            TempMsg[0] = RawMessage.Substring(NickPos, CmdPos - NickPos);
-            TempMsg[1] = RawMessage.Substring(StringSt, StringLen);
+            TempMsg[0] = RawMessage.Substring(PrefixPos, CmdPos - PrefixPos);
+            TempMsg[1] = RawMessage.Substring(CmdPos, RawMessage.Length - CmdPos);
 
             return TempMsg;
         }

@@ -173,7 +173,7 @@ namespace DiscordBot.Classes
                     counter = 0;
                 }
 
-                skillMessage += property.Name.ToString().PadRight(25);
+                skillMessage += property.Name.PadRight(25);
                 counter++;
             }
             await Responses.Message(message, skillMessage);
@@ -192,7 +192,6 @@ namespace DiscordBot.Classes
             
             bool hasCraft = false;
             int counter = 0;
-            int memberPropertiesLength = memberProperties.Length;
 
             if (arg.Count > 1)
             {
@@ -260,7 +259,7 @@ namespace DiscordBot.Classes
                             if ((int)property.GetValue(user) > 3)
                             {
                                 hasCraft = true;
-                                response += ((property.Name.ToString() + ":").PadRight(23) +
+                                response += ((property.Name + ":").PadRight(23) +
                                             property.GetValue(user).ToString()).PadRight(37);
                                 counter++;
                             }
@@ -287,10 +286,6 @@ namespace DiscordBot.Classes
         public static async Task CreateUser(SocketMessage message, string msg)
         {
             List<String> arg = BreakArgument(msg);
-            Array guildEnums = Enum.GetValues(typeof(guildType));
-
-            string role = arg.ElementAtOrDefault(1);
-            string intGuild = arg.ElementAtOrDefault(2);
 
             foreach (Member member in MemberList)
             {
@@ -394,7 +389,6 @@ namespace DiscordBot.Classes
         {
             
             List<String> arg = BreakArgument(arguments);
-            int argLength = arg.Count;
             bool verified = false;
 
 
@@ -416,7 +410,7 @@ namespace DiscordBot.Classes
                 "Country"
             };
 
-            if (argLength != 3)
+            if (arg.Count != 3)
             {
                 await Responses.Message(message, Responses.errorSyntax);
                 return;
@@ -548,10 +542,9 @@ namespace DiscordBot.Classes
             }
             foreach (PropertyInfo property in typeof(Member).GetProperties().Skip(4))
             {
-                if (property.Name.ToString() == arg[0])
+                if (property.Name == arg[0])
                 {
                     confirmedProperty = property;
-                    String confirmedPropertyName = confirmedProperty.Name.ToString();
                     validProperty = true;
                     break;
                 }
@@ -565,7 +558,7 @@ namespace DiscordBot.Classes
             
                 foreach (Member member in MemberList)
                 {
-                    if ((int)member.GetType().GetProperty(confirmedProperty.Name.ToString()).GetValue(member, null) >= (int)Enum.Parse(typeof(tier), arg[1]))
+                    if ((int)member.GetType().GetProperty(confirmedProperty.Name).GetValue(member, null) >= (int)Enum.Parse(typeof(tier), arg[1]))
                     {
                         response += member.AvatarName.PadRight(20) + confirmedProperty.GetValue(member) + "\n";
                     }
@@ -578,7 +571,7 @@ namespace DiscordBot.Classes
 
         #region HELPER FUNCTIONS
         /// <summary>
-        /// Verifies a string to teh enum tier
+        /// Verifies a string to the enum tier
         /// </summary>
         /// <param name="verString"></param>
         /// <returns></returns>

@@ -74,7 +74,7 @@ namespace DiscordBot.Classes
                     "," + Convert.ToInt32(EventList[i].CreatedEvent) +
                     "," + EventList[i].GetEventInfo +
                     "," + EventList[i].GetLocation +
-                    "," + Convert.ToInt32(EventList[i].MaxPlayers) +
+                    "," + EventList[i].MaxPlayers +
                     "," + EventList[i].StartTime +
                     "," + EventList[i].LeadMember.AvatarName + Environment.NewLine);
             }
@@ -201,7 +201,7 @@ namespace DiscordBot.Classes
                     thisEvent.createdEvent.ToString().PadRight(12) +
                     thisEvent.location.PadRight(16) +
                     thisEvent.maxPlayers.ToString().PadRight(11) +
-                    thisEvent.startTime.ToString().PadRight(12) +
+                    thisEvent.startTime.PadRight(12) +
                     thisEvent.leadMember.AvatarName.PadRight(14) + "\n";
             }
             response += "\nUTC TIME:" + DateTime.UtcNow.ToString() + "\n";

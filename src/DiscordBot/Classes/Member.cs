@@ -478,34 +478,31 @@ namespace DiscordBot.Classes
         /// </summary>
         public static bool ValidateMemberName(string name)
         {
-            bool result = false;
-
             foreach (var thisMember in MemberListClass.MemberList)
             {
                 if (thisMember.AvatarName == name)
                 {
-                    result = true;
-                    return result;
+                    return true;
                 }
             }
 
-            return result;
+            return false;
         }
         /// <summary>
-        /// Assigns 1, the numeric value of tier.Beginner, to the public properties of type tier,
-        /// through reflection. This means new tier properties are covered without any change here.
-        /// Properties of other types are not touched.
+        /// Assigns tier.Beginner to the public properties of type tier, through reflection. This
+        /// means new tier properties are covered without any change here. Properties of other types
+        /// are not touched.
         /// </summary>
         public static void SetBaseTiers(Member argUser)
         {
-            //resets skillTiers to 1
+            //resets skillTiers to Beginner
             PropertyInfo[] memberProperties = typeof(Member).GetProperties();
 
-            //create list of properties matching tier enum, skipping the fist 4
+            //create list of properties matching tier enum, skipping the first 4
             foreach (PropertyInfo property in memberProperties.Skip(4))
             {
                 if (property.PropertyType == typeof(tier))
-                    property.SetValue(argUser, 1);
+                    property.SetValue(argUser, tier.Beginner);
             }
         }
         /// <summary>
