@@ -12,28 +12,28 @@ namespace DiscordBot;
 public class PersistForm
 {
     // Holds the reference to the Form that we're allowing to persist
-    private Form _strForm;
+    private Form _form;
     // Used as a check to ensure that we're only saving once we've loaded the settings
     private bool _bolIsLoaded;
     public Form Form
     {
         get
         {
-            return this._strForm;
+            return this._form;
         }
         set
         {
-            this._strForm = value;
+            this._form = value;
         }
     }
     public PersistForm(Form theForm)
     {
         this._bolIsLoaded = false;
-        this._strForm = theForm;
+        this._form = theForm;
     }
     public void LoadStateSetting()
     {
-        this._formStateLoad(this._strForm, false);
+        this._formStateLoad(this._form, false);
     }
     /// <summary>
     /// State loading is skipped by default; callers pass false, or call LoadStateSetting
@@ -43,11 +43,11 @@ public class PersistForm
     {
         // Size is loaded before position so that the centring default and the on-screen clamping
         // in _formPositionLoad use the restored width and height.
-        this._formSizeLoad(this._strForm, -1, -1);
-        this._formPositionLoad(this._strForm, -1, -1, false);
+        this._formSizeLoad(this._form, -1, -1);
+        this._formPositionLoad(this._form, -1, -1, false);
         if (!skipStateLoad)
         {
-            this._formStateLoad(this._strForm, false);
+            this._formStateLoad(this._form, false);
         }
         // Saving stays disabled until this point, so a SaveSettings call that comes before loading
         // cannot overwrite the stored values with the form's designer defaults.
@@ -59,9 +59,9 @@ public class PersistForm
         // is true.
         if (this._bolIsLoaded)
         {
-            this._formPositionSave(this._strForm);
-            this._formSizeSave(this._strForm);
-            this._formStateSave(this._strForm);
+            this._formPositionSave(this._form);
+            this._formSizeSave(this._form);
+            this._formStateSave(this._form);
             if (SaveSettingsToDisk)
             {
                 // Without this, the values are changed only in memory for this session and are not
