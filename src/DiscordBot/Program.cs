@@ -11,8 +11,7 @@ namespace DiscordBot
     public class Program
     {
         /// <summary>
-        /// Blocks the process thread on the async entry point, because this framework target has no
-        /// async Main.
+        /// Blocks the process thread on the async entry point.
         /// </summary>
         public static void Main(string[] args) => new Program().MainAsync().GetAwaiter().GetResult();
         public static string RunningPath = AppDomain.CurrentDomain.BaseDirectory;
